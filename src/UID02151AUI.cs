@@ -106,9 +106,8 @@ namespace Ixlelin.UserPanel
                     _XEventArgs.Data["LOOKUP_COLUMN_NAME"] = "LOC_CODE";
 
                     _UID02151AV.ZZPanels["UID02151A", "lookup"] = _UID02151AV.ZZLookup;
-                    // In this branch the stored column is the lookup text itself, not "LOC_CODE"
-                    // as sent to the retrieve.
-                    _UID02151AV.ZZPanels["UID02151A", "column"] = _UID02151AV.ZZLookup;
+                    // The stored column is "LOC_CODE", the column sent to the retrieve.
+                    _UID02151AV.ZZPanels["UID02151A", "column"] = "LOC_CODE";
                 }
             }
             else if (cDefined_Code == "PICKUP")
