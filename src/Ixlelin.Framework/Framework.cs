@@ -113,11 +113,13 @@ namespace Ixlelin.Framework
 
         public VContexts this[string block]
         {
-            get
-            {
-                DataTable rows = new StreamContext(DbName).Query("SELECT LOGON_ID, LOGON_LANG FROM ZZLIVE WHERE ZZLiveBlock = @p0", block);
-                return rows.Rows.Count > 0 ? new VContexts(rows.Rows[0]) : new VContexts();
-            }
+            get { return Of(new StreamContext(DbName), block); }
+        }
+
+        internal static VContexts Of(StreamContext trans, string block)
+        {
+            DataTable rows = trans.Query("SELECT LOGON_ID, LOGON_LANG FROM ZZLIVE WHERE ZZLiveBlock = @p0", block ?? "");
+            return rows.Rows.Count > 0 ? new VContexts(rows.Rows[0]) : new VContexts();
         }
     }
 

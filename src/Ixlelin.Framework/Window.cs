@@ -104,7 +104,7 @@ namespace Ixlelin.Framework.UI
     }
 
     /// <summary>
-    /// The list of USQL_CODE's rows, PageSize a page; the row whose PK_DATA is Pointer_Value is
+    /// The list of USQL_CODE's rows that the live block's user may see, PageSize a page; the row whose PK_DATA is Pointer_Value is
     /// marked and, in VIEW, each row posts RETRIEVE;PICKUP with its PK_DATA.
     /// </summary>
     public class WebCellsPanel : BLogic
@@ -129,6 +129,7 @@ namespace Ixlelin.Framework.UI
 
         public void OnInit(HttpContext objHttpContext)
         {
+            ZZLiveBlock = objHttpContext.Request["ZZLiveBlock"] ?? "";
             string page = objHttpContext.Request[Name + "_Page"];
             if (!string.IsNullOrEmpty(page)) { VIEW_STATUS["PAGE"] = page; }
         }

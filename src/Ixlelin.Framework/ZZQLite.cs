@@ -26,6 +26,19 @@ namespace Ixlelin.Framework
                 oZZQLite.AttributeMappings.Add(mapping);
                 if (Convert.ToInt32(row["ORDER_SEQ"]) > 0) { oZZQLite.Orders.Add(Convert.ToInt32(row["ORDER_SEQ"]), mapping); }
             }
+
+            // The live block's user sees no rows without ACCESS to UID_CODE, and only the rows
+            // that the user's data permission allows.
+            string logonId = XLiveManagement.Of(Trans, ZZLiveBlock).getValue("LOGON_ID");
+            if (UID_CODE != "" && !new ZZDocsPermission { Trans = Trans }.AccessRight(UID_CODE, logonId, "ACCESS")) { oZZQLite.Wheres.Add("0 = 1"); }
+            ZZDataPermission permission = new ZZDataPermission { Trans = Trans, ZZLOGON_ID = logonId };
+            foreach (string table in oZZQLite.AttributeMappings.Select(m => m.TableName).Distinct())
+            {
+                Condition condition = new Condition();
+                permission.TABLE_NAME = table;
+                permission.AccessCondition(condition);
+                oZZQLite.AddCondition(table, condition);
+            }
         }
     }
 
@@ -37,8 +50,9 @@ namespace Ixlelin.Framework
     {
         private StreamContext _Trans;
         private int _Restrict;
-        private List<string> _Wheres = new List<string>();
-        private Dictionary<string, object> _Values = new Dictionary<string, object>();
+        private List<object> _Values = new List<object>();
+
+        internal List<string> Wheres = new List<string>();
 
         public List<AttributeMapping> AttributeMappings = new List<AttributeMapping>();
         public SortedList<int, AttributeMapping> Orders = new SortedList<int, AttributeMapping>();
@@ -69,21 +83,29 @@ namespace Ixlelin.Framework
                 AttributeMapping mapping = AttributeMappings.FirstOrDefault(m => string.Equals(Field(m), name, StringComparison.OrdinalIgnoreCase)
                     || string.Equals(m.ColumnName, name, StringComparison.OrdinalIgnoreCase));
                 if (mapping == null) { throw new ArgumentException("Unknown field " + name); }
-                string parameter = "@q" + _Values.Count;
-                terms.Add(Field(mapping) + " LIKE '%' || " + parameter + " || '%'");
-                _Values[parameter] = value;
+                terms.Add(Field(mapping) + " LIKE '%' || @p" + _Values.Count + " || '%'");
+                _Values.Add(value);
             }
-            if (terms.Count > 0) { _Wheres.Add("(" + string.Join(" OR ", terms) + ")"); }
+            if (terms.Count > 0) { Wheres.Add("(" + string.Join(" OR ", terms) + ")"); }
+        }
+
+        /// <summary>
+        /// A condition on the columns of one of the query's tables.
+        /// </summary>
+        internal void AddCondition(string table, Condition condition)
+        {
+            string sql = condition.ToSql(name => _Trans.Column(table, name), _Values);
+            if (sql != "") { Wheres.Add(sql); }
         }
 
         public void Make()
         {
             SQLStatement = "SELECT " + string.Join(", ", AttributeMappings.Select(Field))
                 + " FROM " + string.Join(", ", AttributeMappings.Select(m => m.TableName).Distinct())
-                + (_Wheres.Count > 0 ? " WHERE " + string.Join(" AND ", _Wheres) : "")
+                + (Wheres.Count > 0 ? " WHERE " + string.Join(" AND ", Wheres) : "")
                 + (Orders.Count > 0 ? " ORDER BY " + string.Join(", ", Orders.Values.Select(Field)) : "")
                 + (_Restrict > 0 ? " LIMIT " + _Restrict : "");
-            foreach (KeyValuePair<string, object> value in _Values) { _Trans.Parameters[value.Key] = value.Value; }
+            for (int i = 0; i < _Values.Count; i++) { _Trans.Parameters["@p" + i] = _Values[i]; }
         }
     }
 
