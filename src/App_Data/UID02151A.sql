@@ -1,5 +1,6 @@
 -- UID02151A 建立儲位: schema and seed. The start builds App_Data/UID02151A.db from this file
--- when the database is missing; the tests build a fresh one from it.
+-- when the database is missing; the tests build a fresh one from it. The table ZZLIVE of live
+-- sessions is the stand-in for the sign-in service, which is not part of this program.
 
 -- Masters and the screen's table
 CREATE TABLE WHCDTBM (WH_CODE TEXT PRIMARY KEY, WH_NAME01 TEXT NOT NULL DEFAULT '');
