@@ -243,7 +243,8 @@ namespace Dot.StreamObject
         {
             string table = TableOf(entity.GetType());
             List<KeyValuePair<PropertyInfo, AttributeMapping>> mappings = Mappings(entity.GetType());
-            List<object> values = mappings.Select(m => m.Key.GetValue(entity)).ToList();
+            // An unset date is stored as NULL.
+            List<object> values = mappings.Select(m => m.Key.GetValue(entity)).Select(v => v is DateTime && (DateTime)v == DateTime.MinValue ? null : v).ToList();
             List<string> columns = mappings.Select(m => m.Value.ColumnName).ToList();
             if (!entity.Verified)
             {
