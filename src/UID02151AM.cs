@@ -227,7 +227,7 @@ namespace Ixlelin.UserPanel
 
             QueryRows _QueryRows = new QueryRows(Trans);
             _QueryRows.CommandText        = _Statement.SQLStatement ;
-            _QueryRows.Top                = 10;
+            _QueryRows.Top                = objEventArgs.Top + 1;
             _QueryRows.Open();
 
             Wxf _Wxf = new Wxf();
@@ -344,6 +344,7 @@ namespace Ixlelin.UserPanel
                     _RetrieveEntity.OrderBy("LOC_CODE" , ZZOrderByAsc );
                     break;
             }
+            _DataPermission.TABLE_NAME      = "WHLOCTM";
 		    _DataPermission.AccessCondition(objCondition);
 
             List<WHLOCTMEntity>  _WHLOCTMEntitys = Trans.RetrieveEntitys<WHLOCTMEntity>( _RetrieveEntity );

@@ -365,13 +365,16 @@ namespace Ixlelin.UserPanel
             }
             catch (Exception e)
             {
+                _UID02151AV.Exceptions.Add(new LogisticException("UID02151A" , e.GetType().Name , e.Message ));
                 ZZTrace.Error(ZFILE_NAME, e );
                 try
                 {
                     base.Trans.RollBack();
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                { 
+                    ZZTrace.Error(ZFILE_NAME, ex );
+                }
             }
             finally
             {

@@ -4,6 +4,7 @@ using Dot.StreamObject;
 using Ixlelin.Entity;
 using Ixlelin.Framework;
 using Ixlelin.UserPanel;
+using Mono.Data.Sqlite;
 using Xunit;
 
 namespace UID02151A.Tests
@@ -67,6 +68,20 @@ namespace UID02151A.Tests
             Assert.Equal("改名", Name("B02"));
             Assert.Equal("ADMIN", _Site.Exec("SELECT ZCHG_USER FROM WHLOCTM WHERE LOC_CODE = 'B02' AND ZCHG_DATE IS NOT NULL"));
             Assert.Contains("資料不存在", Event("DEMO", "UPDATE", "VIEW", "UPDATE", "W01", "B02", "x"));
+        }
+
+        [Fact]
+        public void SaveWhileAnotherProgramHoldsTheDatabaseShowsTheError()
+        {
+            using (SqliteConnection other = new SqliteConnection("Data Source=" + AppDomain.CurrentDomain.GetData("DataDirectory") + "/UID02151A.db"))
+            {
+                other.Open();
+                new SqliteCommand("BEGIN IMMEDIATE", other).ExecuteNonQuery();
+                string page = Event("DEMO", "UPDATE", "VIEW", "UPDATE", "W02", "B02", "改名");
+                Assert.Contains("建立儲位: SqliteException", page);
+                Assert.Equal("UPDATE", Site.Value(page, "ZZVIEW_STATUS_CODE"));
+            }
+            Assert.Equal("中區B2", Name("B02"));
         }
 
         [Fact]
