@@ -688,6 +688,7 @@ namespace Ixlelin.UserPanel
             objCondition               = objRetrieveEntity.NewCondition();
             objCondition.Equals("WH_CODE", _Entity.WH_CODE);
             objCondition.Equals("LOC_CODE", _Entity.LOC_CODE);
+            _DataPermission.TABLE_NAME      = "WHLOCTM";
             _DataPermission.DeleteCondition(objCondition);
 
 			EntityObject objEntity = Trans.RetrieveEntity(objRetrieveEntity);
