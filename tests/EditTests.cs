@@ -73,9 +73,8 @@ namespace UID02151A.Tests
         [Fact]
         public void SaveWhileAnotherProgramHoldsTheDatabaseShowsTheError()
         {
-            using (SqliteConnection other = new SqliteConnection("Data Source=" + AppDomain.CurrentDomain.GetData("DataDirectory") + "/UID02151A.db"))
+            using (SqliteConnection other = _Site.Open())
             {
-                other.Open();
                 new SqliteCommand("BEGIN IMMEDIATE", other).ExecuteNonQuery();
                 string page = Event("DEMO", "UPDATE", "VIEW", "UPDATE", "W02", "B02", "改名");
                 Assert.Contains("建立儲位: SqliteException", page);

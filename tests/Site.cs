@@ -41,11 +41,17 @@ namespace UID02151A.Tests
 
         public object Exec(string sql)
         {
-            using (SqliteConnection connection = new SqliteConnection("Data Source=" + AppDomain.CurrentDomain.GetData("DataDirectory") + "/UID02151A.db"))
+            using (SqliteConnection connection = Open())
             {
-                connection.Open();
                 using (SqliteCommand command = new SqliteCommand(sql, connection)) { return command.ExecuteScalar(); }
             }
+        }
+
+        public SqliteConnection Open()
+        {
+            SqliteConnection connection = new SqliteConnection("Data Source=" + AppDomain.CurrentDomain.GetData("DataDirectory") + "/UID02151A.db");
+            connection.Open();
+            return connection;
         }
 
         /// <summary>
