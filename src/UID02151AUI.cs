@@ -140,18 +140,16 @@ namespace Ixlelin.UserPanel
                 obj.LOC_CODE = _UID02151AV.ZZPanels["UID02151A", "XLOC_CODE"];
             }
 
-            ZZTrace.Debug(ZFILE_NAME, (object)"...123456...DATA_STATUS_CODE1 ");
+            ZZTrace.Debug(ZFILE_NAME, "...123456...DATA_STATUS_CODE1 ");
 
             UID02151AE nobj = _UID02151AM.Retrieves(_XEventArgs, obj);
 
-            ZZTrace.Debug(ZFILE_NAME, (object)"...123456...DATA_STATUS_CODE2 " + nobj.DATA_STATUS_CODE );
-            // Exceptions are cast to List<LogisticException>, so every element must be that type
-            // or the loop throws.
-            foreach (LogisticException oexception in (List<LogisticException>) nobj.Exceptions )
+            ZZTrace.Debug(ZFILE_NAME, "...123456...DATA_STATUS_CODE2 " + nobj.DATA_STATUS_CODE );
+            foreach (LogisticException oexception in nobj.Exceptions )
             {
-                ZZTrace.Debug(ZFILE_NAME, (object)("...123456...Exceptions " + oexception.Name + " - " + oexception.Logistic + " - " + oexception.Refx));
+                ZZTrace.Debug(ZFILE_NAME, "...123456...Exceptions " + oexception.Name + " - " + oexception.Logistic + " - " + oexception.Refx);
             }
-            ZZTrace.Debug(ZFILE_NAME, (object)("...123456...Count " + nobj.Exceptions.Count ));
+            ZZTrace.Debug(ZFILE_NAME, "...123456...Count " + nobj.Exceptions.Count);
 
             ZZTrace.Debug(ZFILE_NAME, nobj.WH_CODE );
             ZZTrace.Debug(ZFILE_NAME, nobj.LOC_CODE );
@@ -181,7 +179,7 @@ namespace Ixlelin.UserPanel
 
             // Exceptions are always handed to the view, so errors show even when the entity was
             // not replaced.
-            _UID02151AV.Exceptions = (List<LogisticException>)nobj.Exceptions;
+            _UID02151AV.Exceptions = nobj.Exceptions;
         }
 
         /// <summary>
@@ -203,7 +201,7 @@ namespace Ixlelin.UserPanel
                 _UID02151AV.ZZVIEW_STAGEU_CODE = _UID02151AV.ZZEventStage;
             }
 
-            _UID02151AV.Exceptions = (List<LogisticException>)nobj.Exceptions;
+            _UID02151AV.Exceptions = nobj.Exceptions;
         }
 
         /// <summary>
@@ -216,12 +214,12 @@ namespace Ixlelin.UserPanel
 
             UID02151AE nobj = _UID02151AM.Update(_UID02151AV.Entity);
 
-            ZZTrace.Debug(ZFILE_NAME, (object)("...123456...DATA_STATUS_CODE2 " + nobj.DATA_STATUS_CODE));
-            foreach (LogisticException oexception in (List<LogisticException>)nobj.Exceptions)
+            ZZTrace.Debug(ZFILE_NAME, "...123456...DATA_STATUS_CODE2 " + nobj.DATA_STATUS_CODE);
+            foreach (LogisticException oexception in nobj.Exceptions)
             {
-                ZZTrace.Debug(ZFILE_NAME, (object)("...123456...Exceptions " + oexception.Name + " - " + oexception.Logistic + " - " + oexception.Refx));
+                ZZTrace.Debug(ZFILE_NAME, "...123456...Exceptions " + oexception.Name + " - " + oexception.Logistic + " - " + oexception.Refx);
             }
-            ZZTrace.Debug(ZFILE_NAME, (object)("...123456...Count " + nobj.Exceptions.Count));
+            ZZTrace.Debug(ZFILE_NAME, "...123456...Count " + nobj.Exceptions.Count);
 
             if (nobj.Exceptions.Count == 0)
             {
@@ -233,7 +231,7 @@ namespace Ixlelin.UserPanel
                 _UID02151AV.ZZVIEW_STAGEU_CODE = _UID02151AV.ZZEventStage;
             }
 
-            _UID02151AV.Exceptions = (List<LogisticException>)nobj.Exceptions;
+            _UID02151AV.Exceptions = nobj.Exceptions;
         }
 
         /// <summary>
@@ -246,12 +244,12 @@ namespace Ixlelin.UserPanel
 
             UID02151AE nobj = _UID02151AM.AddNew(_UID02151AV.Entity);
 
-            ZZTrace.Debug(ZFILE_NAME, (object)("...123456...DATA_STATUS_CODE2 " + nobj.DATA_STATUS_CODE));
-            foreach (LogisticException oexception in (List<LogisticException>)nobj.Exceptions)
+            ZZTrace.Debug(ZFILE_NAME, "...123456...DATA_STATUS_CODE2 " + nobj.DATA_STATUS_CODE);
+            foreach (LogisticException oexception in nobj.Exceptions)
             {
-                ZZTrace.Debug(ZFILE_NAME, (object)("...123456...Exceptions " + oexception.Name + " - " + oexception.Logistic + " - " + oexception.Refx));
+                ZZTrace.Debug(ZFILE_NAME, "...123456...Exceptions " + oexception.Name + " - " + oexception.Logistic + " - " + oexception.Refx);
             }
-            ZZTrace.Debug(ZFILE_NAME, (object)("...123456...Count " + nobj.Exceptions.Count ));
+            ZZTrace.Debug(ZFILE_NAME, "...123456...Count " + nobj.Exceptions.Count);
 
             if (nobj.Exceptions.Count == 0)
             {
@@ -263,7 +261,7 @@ namespace Ixlelin.UserPanel
                 _UID02151AV.ZZVIEW_STAGEU_CODE = _UID02151AV.ZZEventStage;
             }
 
-            _UID02151AV.Exceptions = (List<LogisticException>)nobj.Exceptions;
+            _UID02151AV.Exceptions = nobj.Exceptions;
         }
 
         public override void OnDelete()
@@ -285,7 +283,7 @@ namespace Ixlelin.UserPanel
                 _UID02151AV.ZZVIEW_STAGEU_CODE = _UID02151AV.ZZEventStage;
             }
 
-            _UID02151AV.Exceptions = (List<LogisticException>)nobj.Exceptions;
+            _UID02151AV.Exceptions = nobj.Exceptions;
         }
 
         /// <summary>
@@ -311,10 +309,10 @@ namespace Ixlelin.UserPanel
                 _UID02151AV.ZZVIEW_STAGEU_CODE = _UID02151AV.ZZEventStage;
 
 
-                ZZTrace.Debug(ZFILE_NAME, (object)(cAction_Code + "," + cDefined_Code));
+                ZZTrace.Debug(ZFILE_NAME, cAction_Code + "," + cDefined_Code);
             }
 
-            _UID02151AV.Exceptions = (List<LogisticException>)nobj.Exceptions;
+            _UID02151AV.Exceptions = nobj.Exceptions;
         }
 
 
@@ -344,13 +342,13 @@ namespace Ixlelin.UserPanel
                 // try.
                 base.Process();
 
-                ZZTrace.Debug(ZFILE_NAME, (object)("Process"));
+                ZZTrace.Debug(ZFILE_NAME, "Process");
             }
             catch (LogisticException uiex)
             {
                 // Show Dialog Error
                 _UID02151AV.Exceptions.Add(uiex);
-                ZZTrace.Error(ZFILE_NAME, (Exception)uiex);
+                ZZTrace.Error(ZFILE_NAME, uiex);
                 try
                 {
                     // A rollback failure is traced but not thrown, so the original error is still
@@ -394,7 +392,6 @@ namespace Ixlelin.UserPanel
             // 取得資料庫名稱
             _UID02151AV.OnInit(objHttpContext);
             // DbName must be set here because Process opens the transaction with it.
-            base.DbName = _UID02151AV.DbName;
             base.DbName = _UID02151AV.DbName;
             base.ZZEventArgs = _UID02151AV.ZZEventArgs;
             base.ZZVIEW_STATUS_CODE = _UID02151AV.ZZVIEW_STATUS_CODE;
