@@ -232,9 +232,8 @@ namespace Ixlelin.UserPanel
 
             Wxf _Wxf = new Wxf();
             _Wxf.XDeclareStart();
-            foreach( AttributeMapping _DeclareMapping in _Statement.AttributeMappings )
+            foreach( AttributeMapping attributeMapping in _Statement.AttributeMappings )
             {
-                AttributeMapping attributeMapping = _DeclareMapping;
                 _Wxf.XDeclare(attributeMapping);
             }
             _Wxf.XDeclareFinal();
@@ -249,9 +248,8 @@ namespace Ixlelin.UserPanel
                 PK_DATA                       = "";
                 _Wxf.AddNew();
                 int k = 0;
-                foreach( AttributeMapping _RowMapping in _Statement.AttributeMappings )
+                foreach( AttributeMapping attributeMapping in _Statement.AttributeMappings )
                 {
-                    AttributeMapping	attributeMapping		= _RowMapping;
                     Object value                                = _QueryRows[k];
                     _Wxf[attributeMapping.Name ]                = value;
                     
@@ -274,7 +272,6 @@ namespace Ixlelin.UserPanel
         {
             if (!_DocsPermission.AccessRight("UID02151A" , this.ZZLOGON_ID , "ACCESS") ) {_Entity.Exceptions.Add(new LogisticException("UID02151A" , "NotAccessRight" , "" )); return _Entity;}
 
-            List<UID02151AE> results    = new List<UID02151AE>();
             CriteriaRetrieve _RetrieveEntity	   = new CriteriaRetrieve(typeof(WHLOCTMEntity));
             _RetrieveEntity.Top      = objEventArgs.Top ;
 
@@ -295,18 +292,18 @@ namespace Ixlelin.UserPanel
                     if (_Entity.P_DATA == "" ) 
                     {
                         if ( ZZOrderByAsc ) {objCondition.GreaterThan("LOC_CODE" , _Entity.LOC_CODE );} 
-                        else               (objCondition).LessThan("LOC_CODE" , _Entity.LOC_CODE );       
+                        else               objCondition.LessThan("LOC_CODE" , _Entity.LOC_CODE );       
                     } 
                     else           
                     {
                         if ( ZZOrderByAsc ) {objCondition.GreaterThan("LOC_CODE" , _Entity.P_DATA );} 
-                        else               (objCondition).LessThan("LOC_CODE" , _Entity.P_DATA );       
+                        else               objCondition.LessThan("LOC_CODE" , _Entity.P_DATA );       
                     }
                     _RetrieveEntity.OrderBy("LOC_CODE" , ZZOrderByAsc );
                 break;
                 case "PREV":
                     if ( ZZOrderByAsc ) {objCondition.LessThan("LOC_CODE" , _Entity.LOC_CODE );}
-                    else               (objCondition).GreaterThan("LOC_CODE" , _Entity.LOC_CODE );
+                    else               objCondition.GreaterThan("LOC_CODE" , _Entity.LOC_CODE );
                     _RetrieveEntity.OrderBy("LOC_CODE" , !ZZOrderByAsc );
                 break;
                 case "CANCEL":
@@ -713,7 +710,7 @@ namespace Ixlelin.UserPanel
         #endregion
 
         #region UserDefine.
-        public UID02151AE UserDefine(XEventArgs cMethod, UID02151AE _Entity)
+        public UID02151AE UserDefine(XEventArgs objEventArgs, UID02151AE _Entity)
         {
 
             return _Entity;
